@@ -45,9 +45,10 @@ namespace KSlParslBD
         #region "Metodos AppServer"
 
         /// <summary>
-        /// A fault from the server is passed on as-is; a dropped connection or timeout rebuilds the
-        /// channel, logs in again and retries once. A failure on the retry is not caught here and
-        /// goes to the COM caller unwrapped.
+        /// A fault from the server is passed on as-is; a channel that had already failed before the
+        /// call is rebuilt, logged in again and the call retried once. A failure on the retry is not
+        /// caught here and goes to the COM caller unwrapped. A connection lost or timed out during
+        /// the call is not retried, since the server may already have applied the Delta.
         /// </summary>
         public object AS_ApplyUpdates(string ProviderName, object Delta, int MaxErrors, out int ErrorCount, ref object OwnerData)
         {
@@ -62,19 +63,19 @@ namespace KSlParslBD
             {
                 throw new COMException(error.Message);
             }
-            catch (CommunicationException)
+            catch (CommunicationObjectFaultedException)
             {
                 InicializaServer();
-                // Sends the same Delta a second time, so if the first attempt reached the server
-                // before the connection failed, the updates may be applied twice.
                 var returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
                 return returnValue == null ? DBNull.Value : returnValue;
             }
-            catch (TimeoutException)
+            catch (CommunicationException error)
             {
-                InicializaServer();
-                var returnValue = com.AS_ApplyUpdates(ProviderName, Delta, MaxErrors, out ErrorCount, ref OwnerData);
-                return returnValue == null ? DBNull.Value : returnValue;
+                throw new COMException(error.GetType().FullName + Message);
+            }
+            catch (TimeoutException error)
+            {
+                throw new COMException(error.GetType().FullName + Message);
             }
             catch (Exception error)
             {
@@ -83,7 +84,7 @@ namespace KSlParslBD
         }
 
         /// <summary>
-        /// Retries once after a reconnect on a connection loss or timeout, like AS_ApplyUpdates.
+        /// Retries once after a reconnect on a connection loss or timeout.
         /// </summary>
         public object AS_GetRecords(string ProviderName, int Count, out int RecsOut, int Options, string CommandText, ref object Params, ref object OwnerData)
         {
@@ -301,6 +302,9 @@ namespace KSlParslBD
             // Remembers both values first, so a reconnect uses the same endpoint.
             ServiceWrapper<IAppServerService> oServiceWrapper = new ServiceWrapper<IAppServerService>(valueA, valueB);
 
+            // The previous channel, often faulted, is released before the new one replaces it.
+            if (com != null)
+                ((System.ServiceModel.IClientChannel)com).Abort();
             this.com = (IAppServerService)oServiceWrapper.Channel;
 
         }
@@ -349,17 +353,17 @@ namespace KSlParslBD
             }
             catch (CommunicationException error)//Servidor caído
             {
-                // Connection loss and timeout do not throw here: the result is 0, the output is 0
-                // and the message goes in p_txtError.
+                // Connection loss and timeout do not throw here: the result is 1, as for a refused
+                // login, the output is 0 and the message goes in p_txtError.
                 p_data_out = 0;
                 p_txtError = error.Message;
-                return 0;
+                return 1;
             }
             catch (TimeoutException error)//Servidor caído
             {
                 p_data_out = 0;
                 p_txtError = error.Message;
-                return 0;
+                return 1;
             }
             catch (Exception error)
             {
@@ -534,7 +538,9 @@ namespace KSlParslBD
         }
 
         /// <summary>
-        /// The input is cast again inside each retry because the first cast lives in the try scope.
+        /// The input is cast again inside the retry because the first cast lives in the try scope.
+        /// Only a channel that had already failed before the call is retried: a statement that may
+        /// have reached the server is not run a second time.
         /// </summary>
         public int EjecutarSQL(object pDataIN, out object pDataOUT, out string pStError)
         {
@@ -550,10 +556,8 @@ namespace KSlParslBD
             {
                 throw new COMException(error.Message);
             }
-            catch (CommunicationException)//El servidor no responde
+            catch (CommunicationObjectFaultedException)//El canal ya estaba caido: la sentencia no se envio
             {
-                // Runs the SQL a second time after the new login, so a statement that reached the
-                // server before the connection failed may take effect twice.
                 InicializaServer();
                 object[] pDatIn = (Object[])pDataIN;
                 object[] pDataSalida;
@@ -561,14 +565,13 @@ namespace KSlParslBD
                 pDataOUT = pDataSalida;
                 return returnValue;
             }
-            catch (TimeoutException)//El servidor se demora demasiado en responder
+            catch (CommunicationException error)//El servidor no responde
             {
-                InicializaServer();
-                object[] pDatIn = (Object[])pDataIN;
-                object[] pDataSalida;
-                var returnValue = com.EjecutarSQL(pDatIn, out pDataSalida, out pStError);
-                pDataOUT = pDataSalida;
-                return returnValue;
+                throw new COMException(error.GetType().FullName + "  " + Message);
+            }
+            catch (TimeoutException error)//El servidor se demora demasiado en responder
+            {
+                throw new COMException(error.GetType().FullName + "  " + Message);
             }
             catch (Exception error)//Otro tipo de error
             {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Runtime.InteropServices;
+using System.ServiceModel;
 using Xunit;
 
 namespace KSlParslBD.Tests
@@ -157,7 +158,7 @@ namespace KSlParslBD.Tests
             {
                 object pDataOUT;
                 string pStError;
-                Assert.Equal(0, kSlParsl.ProgramLogin(new object[] { "ana" }, out pDataOUT, out pStError));
+                Assert.Equal(1, kSlParsl.ProgramLogin(new object[] { "ana" }, out pDataOUT, out pStError));
                 Assert.Equal(0, pDataOUT);
                 Assert.NotEmpty(pStError);
             }
@@ -187,11 +188,57 @@ namespace KSlParslBD.Tests
             registros.AS_GetRecords("p", -1, out recsOut, 0, "", ref pParams, ref ownerData);
             Assert.Equal(1, recsOut);
             string pStError;
-            Assert.Equal(0, sql.EjecutarSQL(new object[] { "select 2" }, out pDataOUT, out pStError));
-            Assert.Equal("ana", ((object[])pDataOUT)[1]);
-            var error = Assert.Throws<COMException>(() => generic.Generic(new object[] { "x" }, out pDataOUT));
+            var error = Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "select 2" }, out pDataOUT, out pStError));
+            Assert.Contains("El tiempo de inactividad ha sido superado", error.Message);
+            error = Assert.Throws<COMException>(() => generic.Generic(new object[] { "x" }, out pDataOUT));
             Assert.Contains("El tiempo de inactividad ha sido superado", error.Message);
             Assert.Throws<COMException>(() => execute.AS_Execute("p", "x", ref pParams, ref ownerData));
+        }
+
+        /// <summary>
+        /// Drops the session's connection from inside the call when the stand-in prints the named
+        /// operation, so the call has reached the server and then loses its connection.
+        /// </summary>
+        private class CaidaEnLaLlamada : StringWriter
+        {
+            public string Operacion;
+
+            public override void WriteLine(string value)
+            {
+                base.WriteLine(value);
+                if (Operacion != null && value.StartsWith(Operacion))
+                {
+                    Operacion = null;
+                    OperationContext.Current.Channel.Abort();
+                }
+            }
+        }
+
+        [Fact]
+        public void CaidaTrasLlegarAlServidorNoRepiteLasEscrituras()
+        {
+            KSlParsl sql = Conectar(), updates = Conectar();
+            var salida = new CaidaEnLaLlamada { Operacion = "EjecutarSQL" };
+            var consola = Console.Out;
+            Console.SetOut(salida);
+            try
+            {
+                object pDataOUT, ownerData = null;
+                string pStError;
+                var error = Assert.Throws<COMException>(() => sql.EjecutarSQL(new object[] { "insert" }, out pDataOUT, out pStError));
+                Assert.Contains("El tiempo de inactividad ha sido superado", error.Message);
+                salida.Operacion = "AS_ApplyUpdates";
+                int errorCount;
+                error = Assert.Throws<COMException>(() => updates.AS_ApplyUpdates("p", new byte[] { 1 }, 0, out errorCount, ref ownerData));
+                Assert.Contains("El tiempo de inactividad ha sido superado", error.Message);
+            }
+            finally
+            {
+                Console.SetOut(consola);
+            }
+            var lineas = salida.ToString().Split('\n');
+            Assert.Single(lineas, linea => linea.StartsWith("EjecutarSQL"));
+            Assert.Single(lineas, linea => linea.StartsWith("AS_ApplyUpdates"));
         }
 
         [Fact]

@@ -14,7 +14,7 @@ namespace KSlParslBD
         /// <summary>
         /// Must be called before any other member, because it creates the server channel.
         /// </summary>
-        void Set_Appserver(String valueA, String valueB);
+        void Set_Appserver(String servidor, String puerto);
         int ProgramLogin(Object p_data_in, out Object p_data_out, out String p_txtError);
         int Generic(object pDataIN, out object pDataOUT);
         DateTime BuscarFechaServidor();

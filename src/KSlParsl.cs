@@ -36,8 +36,8 @@ namespace KSlParslBD
         /// Endpoint arguments from the last Set_Appserver, reused by InicializaServer to rebuild
         /// the channel.
         /// </summary>
-        private String g_valueA;
-        private String g_valueB;
+        private String g_servidor;
+        private String g_puerto;
 
         public KSlParsl() { }
 
@@ -289,18 +289,18 @@ namespace KSlParslBD
         private void InicializaServer()
         {
             // Builds a new channel because a faulted WCF channel cannot be reused.
-            Set_Appserver(g_valueA, g_valueB);
+            Set_Appserver(g_servidor, g_puerto);
             if (ProgramLogin(g_data_in, out g_data_out, out g_Txterror) == 1)
                 throw new COMException(g_Txterror);
         }
 //-----------------------------------------------------------------------------------------
 
-        public void Set_Appserver(String valueA, String valueB)
+        public void Set_Appserver(String servidor, String puerto)
         {
-            g_valueA = valueA;
-            g_valueB = valueB;
+            g_servidor = servidor;
+            g_puerto = puerto;
             // Remembers both values first, so a reconnect uses the same endpoint.
-            ServiceWrapper<IAppServerService> oServiceWrapper = new ServiceWrapper<IAppServerService>(valueA, valueB);
+            ServiceWrapper<IAppServerService> oServiceWrapper = new ServiceWrapper<IAppServerService>(servidor, puerto);
 
             // The previous channel, often faulted, is released before the new one replaces it.
             if (com != null)

@@ -3,14 +3,14 @@ using System.ServiceModel;
 namespace KactusDiscovery
 {
     /// <summary>
-    /// Builds the WCF channel to the application server: net.tcp to host valueA on port valueB,
+    /// Builds the WCF channel to the application server: net.tcp to host servidor on port puerto,
     /// endpoint KSlParslWCF, with sessions and no security.
     /// </summary>
     public class ServiceWrapper<T>
     {
-        public ServiceWrapper(string valueA, string valueB)
+        public ServiceWrapper(string servidor, string puerto)
         {
-            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + valueA + ":" + valueB + "/KSlParslWCF");
+            var factory = new ChannelFactory<T>(new NetTcpBinding(SecurityMode.None), "net.tcp://" + servidor + ":" + puerto + "/KSlParslWCF");
             Channel = factory.CreateChannel();
         }
 

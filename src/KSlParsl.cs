@@ -2,7 +2,6 @@ using System;
 using System.ServiceModel;
 using KactusDiscovery;
 using KSlParslBD.ServiceReference;
-using System.ComponentModel.Design;
 using System.Runtime.InteropServices;
 
 namespace KSlParslBD
@@ -304,8 +303,8 @@ namespace KSlParslBD
 
             // The previous channel, often faulted, is released before the new one replaces it.
             if (com != null)
-                ((System.ServiceModel.IClientChannel)com).Abort();
-            this.com = (IAppServerService)oServiceWrapper.Channel;
+                ((IClientChannel)com).Abort();
+            this.com = oServiceWrapper.Channel;
 
         }
 
@@ -321,13 +320,13 @@ namespace KSlParslBD
         {
             if (com != null)
             {
-                if (((System.ServiceModel.IClientChannel)com).State == System.ServiceModel.CommunicationState.Faulted)
+                if (((IClientChannel)com).State == CommunicationState.Faulted)
                 {
-                    ((System.ServiceModel.IClientChannel)com).Abort();
+                    ((IClientChannel)com).Abort();
                 }
                 else
                 {
-                    ((System.ServiceModel.IClientChannel)com).Close();
+                    ((IClientChannel)com).Close();
                 }
             }
         }
@@ -414,8 +413,7 @@ namespace KSlParslBD
         {
             try
             {
-                var returnValue = com.BuscarFechaServidor();
-                return returnValue;
+                return com.BuscarFechaServidor();
             }
             catch (FaultException error)
             {
@@ -491,8 +489,7 @@ namespace KSlParslBD
             try
             {
                 object[] pDatIn = (Object[])pDataIN;
-                var returnValue = com.GenerarRMT(pDatIn);
-                return returnValue;
+                return com.GenerarRMT(pDatIn);
             }
             catch (FaultException error)
             {
